@@ -42,6 +42,7 @@ namespace Setup
         private void OnRestartLaterButton_Click(object sender, EventArgs e)
         {
             Visible = false;
+            ComputerHelper.RestartLater();
             Application.Exit();
         }
     }
