@@ -182,20 +182,14 @@ int GetPrivateProfileString(const wchar16 *Section, const wchar16 *Key, const wc
     {
         return 0;
     }
-    if (!find_value(Section, Key, FilePath, value, LINE_MAX_CHARS))
-    {
-        const wchar16 *fallback = Default != NULL ? Default : empty;
-        size_t n = length16(fallback) < LINE_MAX_CHARS ? length16(fallback) : LINE_MAX_CHARS - 1;
-        memcpy(value, fallback, n * sizeof(wchar16));
-        value[n] = 0;
-    }
+    const wchar16 *source = find_value(Section, Key, FilePath, value, LINE_MAX_CHARS) ? value : Default != NULL ? Default : empty;
 
-    size_t count = length16(value);
+    size_t count = length16(source);
     if (count > (size_t)Size - 1)
     {
         count = (size_t)Size - 1;
     }
-    memcpy(RetVal, value, count * sizeof(wchar16));
+    memcpy(RetVal, source, count * sizeof(wchar16));
     RetVal[count] = 0;
     return (int)count;
 }
