@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -49,14 +50,15 @@ namespace Setup.Tests
                 Assert.Equal(new[] { Path.Combine("System32", "AtwtusbIcon.exe"), "", Path.Combine(StandInMachine.Tablet, "settings.ico"), "Sets up the pen tablet" }, settings);
                 Assert.Equal("RmTablet.exe", File.ReadAllLines(Path.Combine("Pen Tablet", "Uninstall.lnk"))[0]);
 
-                string[] calls = StandInMachine.Log("AtwtusbIcon.exe").Select(line => string.Join(" ", line.Split(' ').Take(2))).ToArray();
+                List<string> log = StandInMachine.Log("AtwtusbIcon.exe");
+                string[] calls = log.Select(line => string.Join(" ", line.Split(' ').Take(2))).ToArray();
                 Assert.Equal(new[]
                 {
                     "InstallService.exe EMRService", "InstallService.exe EMRService",
                     "devcon.exe remove", "devcon.exe remove", "devcon.exe install", "devcon.exe update",
                     "InstallService.exe EMRService", "InstallService.exe EMRService", "AtwtusbIcon.exe "
                 }, calls);
-                Assert.Equal(new[] { "-k", "-u", "-i", "-r" }, StandInMachine.Log("AtwtusbIcon.exe").Where(line => line.StartsWith("InstallService")).Select(line => line.Split(' ').Last()));
+                Assert.Equal(new[] { "-k", "-u", "-i", "-r" }, log.Where(line => line.StartsWith("InstallService")).Select(line => line.Split(' ').Last()));
 
                 StatusForm status = StandInMachine.Field<StatusForm>(form, "m_statusForm");
                 Assert.Equal(100, status.ProgressValue);
