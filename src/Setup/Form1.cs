@@ -188,31 +188,36 @@ namespace Setup
                 // skipped without notice.
                 if (WindowsAPI.Kernel32.Wow64DisableWow64FsRedirection(ref pOldValue))
                 {
-                    XCopyFile(Path.Combine(Application.StartupPath, @"System\X64"), winSys);
-                    File.Copy(Path.Combine(Application.StartupPath, "aiptbl.ini"), Path.Combine(winSys, "aiptbl.ini"), true);
+                    try
+                    {
+                        XCopyFile(Path.Combine(Application.StartupPath, @"System\X64"), winSys);
+                        File.Copy(Path.Combine(Application.StartupPath, "aiptbl.ini"), Path.Combine(winSys, "aiptbl.ini"), true);
 
-                    // Keeps one backup: the old Temp copy is dropped, the last backup moves to
-                    // Temp, and the current WINTAB32.dll becomes WINTAB32-.dll. File.Move throws
-                    // when the target exists, hence the delete first; the Temp folder must already
-                    // exist.
-                    if (File.Exists(Path.Combine(Application.StartupPath, @"Temp\WINTAB32-.dll")))
-                    {
-                        File.Delete(Path.Combine(Application.StartupPath, @"Temp\WINTAB32-.dll"));
+                        // Keeps one backup: the old Temp copy is dropped, the last backup moves
+                        // to Temp, and the current WINTAB32.dll becomes WINTAB32-.dll. File.Move
+                        // throws when the target exists, hence the delete first; the Temp folder
+                        // must already exist.
+                        if (File.Exists(Path.Combine(Application.StartupPath, @"Temp\WINTAB32-.dll")))
+                        {
+                            File.Delete(Path.Combine(Application.StartupPath, @"Temp\WINTAB32-.dll"));
+                        }
+                        if (File.Exists(Path.Combine(winSysWow, "WINTAB32-.dll")))
+                        {
+                            File.Move(Path.Combine(winSysWow, "WINTAB32-.dll"), Path.Combine(Application.StartupPath, @"Temp\WINTAB32-.dll"));
+                        }
+                        if (File.Exists(Path.Combine(winSysWow, "WINTAB32.dll")))
+                        {
+                            File.Move(Path.Combine(winSysWow, "WINTAB32.dll"), Path.Combine(winSysWow, "WINTAB32-.dll"));
+                        }
+                        File.Copy(Path.Combine(Application.StartupPath, @"System\WOW64\WINTAB32.dll"), Path.Combine(winSysWow, "WINTAB32.dll"), true);
+                        File.Copy(Path.Combine(Application.StartupPath, "aiptbl.ini"), Path.Combine(winSysWow, "aiptbl.ini"), true);
                     }
-                    if (File.Exists(Path.Combine(winSysWow, "WINTAB32-.dll")))
+                    finally
                     {
-                        File.Move(Path.Combine(winSysWow, "WINTAB32-.dll"), Path.Combine(Application.StartupPath, @"Temp\WINTAB32-.dll"));
+                        // Redirection is per thread; it is switched back once the System32 and
+                        // SysWOW64 writes are done, or one of them has thrown.
+                        WindowsAPI.Kernel32.Wow64RevertWow64FsRedirection(pOldValue);
                     }
-                    if (File.Exists(Path.Combine(winSysWow, "WINTAB32.dll")))
-                    {
-                        File.Move(Path.Combine(winSysWow, "WINTAB32.dll"), Path.Combine(winSysWow, "WINTAB32-.dll"));
-                    }
-                    File.Copy(Path.Combine(Application.StartupPath, @"System\WOW64\WINTAB32.dll"), Path.Combine(winSysWow, "WINTAB32.dll"), true);
-                    File.Copy(Path.Combine(Application.StartupPath, "aiptbl.ini"), Path.Combine(winSysWow, "aiptbl.ini"), true);
-
-                    // Redirection is per thread; it is switched back once the System32 and
-                    // SysWOW64 writes are done.
-                    WindowsAPI.Kernel32.Wow64RevertWow64FsRedirection(pOldValue);
                 }
                 XCopyFile(Path.Combine(Application.StartupPath, @"vhid\VHID_x64"), vhid);
                 DirectoryCopy(Path.Combine(Application.StartupPath, "ProgramData"), Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), true);
