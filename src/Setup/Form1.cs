@@ -408,6 +408,7 @@ namespace Setup
                 itemKey.SetValue(Application.ProductName, Path.Combine(winSys, "AtwtusbIcon.exe"));
             }
 
+            itemKey.Close();
             parentKey.Close();
         }
 
@@ -430,6 +431,7 @@ namespace Setup
                 itemKey.DeleteValue(Application.ProductName, false);
             }
 
+            itemKey.Close();
             parentKey.Close();
         }
 
@@ -448,10 +450,15 @@ namespace Setup
                 parentKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
             }
 
-            RegistryKey itemKey = parentKey.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
-            if (itemKey.GetValue(Application.ProductName) == null)
-                return false;
-            return true;
+            using (parentKey)
+            {
+                // The Run key is left open: both callers hold it open around this call, and under
+                // Mono two open keys on one path share a handle, so closing it would drop theirs.
+                RegistryKey itemKey = parentKey.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
+                if (itemKey.GetValue(Application.ProductName) == null)
+                    return false;
+                return true;
+            }
         }
 
         /// <summary>
@@ -472,6 +479,7 @@ namespace Setup
             RegistryKey itemKey = parentKey.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\RmTablet", RegistryKeyPermissionCheck.ReadWriteSubTree);
             UninstallValue = itemKey;
 
+            itemKey.Close();
             parentKey.Close();
         }
 
@@ -554,6 +562,7 @@ namespace Setup
             RegistryKey itemKey = parentKey.CreateSubKey(ShortcutRegName, RegistryKeyPermissionCheck.ReadWriteSubTree);
             ShortcutValue = itemKey;
 
+            itemKey.Close();
             parentKey.Close();
         }
 
