@@ -234,7 +234,7 @@ namespace Setup
         private void UninstallFiles()
         {
             IntPtr pOldValue = new IntPtr();
-            bool bWow64IsWow64 = false;
+            bool bRedirectionDisabled = false;
 
             DeleteFiles(vhid);
             DeleteFiles(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Tablet"));
@@ -242,7 +242,7 @@ namespace Setup
             if (Environment.Is64BitOperatingSystem)
             {
                 File.Delete(Path.Combine(winSysWow, "WINTAB32.dll"));
-                bWow64IsWow64 = WindowsAPI.Kernel32.Wow64DisableWow64FsRedirection(ref pOldValue);
+                bRedirectionDisabled = WindowsAPI.Kernel32.Wow64DisableWow64FsRedirection(ref pOldValue);
             }
             // File.Delete ignores files that do not exist, but the first exception skips the rest
             // of the list.
@@ -262,7 +262,7 @@ namespace Setup
             }
 
             // Revert only when the disable call succeeded.
-            if (bWow64IsWow64)
+            if (bRedirectionDisabled)
             {
                 WindowsAPI.Kernel32.Wow64RevertWow64FsRedirection(pOldValue);
             }
