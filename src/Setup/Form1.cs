@@ -576,7 +576,7 @@ namespace Setup
                 // rt is the character count; 0 means the key is missing or empty, so no shortcuts
                 // are made and nothing is recorded, though the key already exists.
                 long rt = WindowsAPI.IniFile.GetPrivateProfileString("ProgramMenu", "ShortcutFolder", "", Folder, 128, m_iniPath);
-                string impPath = Folder.ToString();
+                string shortcutFolder = Folder.ToString();
 
                 if (rt <= 0)
                 {
@@ -608,13 +608,13 @@ namespace Setup
                 string iconpath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Tablet");
                 string iconname = Path.Combine(iconpath, strIconFile);
 
-                ShortcutHelper.CreateShortcutFolder(impPath);
+                ShortcutHelper.CreateShortcutFolder(shortcutFolder);
 
                 ShortcutHelper.CreateApplicationSettings(strShortcutFile, filename, iconname, strArguments, strDescription);
 
                 // Recorded only after the shortcut calls return, so the stored names match
                 // shortcuts that were created.
-                itemKey.SetValue("ShortcutFolder", impPath);
+                itemKey.SetValue("ShortcutFolder", shortcutFolder);
                 itemKey.SetValue("ApplicationSettings.ShortcutFile", strShortcutFile);
 
                 // The uninstall section reads no Description.
